@@ -1,0 +1,27 @@
+using Microsoft.Extensions.DependencyInjection;
+using Jalvavik.Api.Auth.Identity.Abstract;
+using Jalvavik.Api.Auth.Identity.Dto;
+using Jalvavik.Api.Auth.Identity.OAuth2;
+using Jalvavik.Api.Core.Dependency;
+using Jalvavik.Api.Core.Cache;
+using Jalvavik.Api.Core.Controllers;
+
+namespace Jalvavik.Api.Auth.Identity.AppleOAuth2;
+
+public static class ApiInjectorExtension
+{
+    public static IServiceCollection AddApiAppleOauthAuth<TApiAuthConfigurator, TPermissions>(this IServiceCollection services)
+         where TApiAuthConfigurator : BaseApiAuthConfigurator<TPermissions>, ISupportAppleOauth2Configurator
+         where TPermissions : BaseApiPermissions
+    {
+        services.AddTransient<ISupportAppleOauth2Configurator, TApiAuthConfigurator>();
+        services.AddTransient<IApiAppleOAuth2Service, ApiAppleOAuth2Service>();
+        services.AddApiMemoryCacheSupport<string, OAuthAccountMemoryStorage>(existing =>
+        {
+            existing.CacheName = nameof(ApiAppleOAuth2Service);
+            existing.DataExpirationSeconds = 3600;
+        });
+        services.RegisterController<ApiAuthController>();
+        return services;
+    }
+}
