@@ -42,15 +42,16 @@ internal class ApiAppleOAuth2Service : IApiAppleOAuth2Service
         _monitoring = monitoring;
     }
 
-    private string GetRedirectUrl(string project, string verificationToken)
+    private string GetRedirectUrl()
     {
-        return $"{_configurator.GetAppleOauth2AuthApiBaseUrl()}/account/{project}/oauth2/apple/callback/{verificationToken}";
+        return $"{_configurator.GetAppleOauth2AuthApiBaseUrl()}/account/oauth2/apple/callback";
     }
 
     private string GenerateRequestUrl(string project, string verificationToken)
     {
         AppleOauth2Configs configs = _configurator.GetAppleOAuth2Configs();
-        return $"https://appleid.apple.com/auth/authorize?response_type=code&client_id={configs.AppleClientId}&redirect_uri={GetRedirectUrl(project, verificationToken)}&scope=name%20email";
+        string state = Uri.EscapeDataString(JsonSerializer.Serialize(new { project, verificationToken }));
+        return $"{configs.AppleBaseUrl}/auth/authorize?response_type=code&client_id={configs.AppleClientId}&redirect_uri={GetRedirectUrl()}&scope=name%20email&state={state}";
     }
 
     private string GenerateAppleClientSecret()
@@ -58,6 +59,7 @@ internal class ApiAppleOAuth2Service : IApiAppleOAuth2Service
         AppleOauth2Configs appleOAuth2Configs = _configurator.GetAppleOAuth2Configs();
 
         var ecdsa = ECDsa.Create();
+        ecdsa.ImportFromPem(appleOAuth2Configs.ApplePrivateKey);
         var key = new ECDsaSecurityKey(ecdsa);
         var signingCredentials = new SigningCredentials(key, SecurityAlgorithms.EcdsaSha256);
 
@@ -97,7 +99,7 @@ internal class ApiAppleOAuth2Service : IApiAppleOAuth2Service
                 new KeyValuePair<string, string>("grant_type", "authorization_code")
             ]);
 
-            HttpResponseMessage response = await client.PostAsync("https://appleid.apple.com/auth/token", content);
+            HttpResponseMessage response = await client.PostAsync($"{appleOAuth2Configs.AppleBaseUrl}/auth/token", content);
             string responseContentString = await response.Content.ReadAsStringAsync();
 
             if (response.IsSuccessStatusCode)
@@ -177,7 +179,7 @@ internal class ApiAppleOAuth2Service : IApiAppleOAuth2Service
         OAuthAccountMemoryStorage accountStorage = cacheEntry.Content;
         redirectUrl = $"{accountStorage.FrontEndRedirectUrl}?verificationToken={verificationToken}";
 
-        OAuth2CallbackToken? response = await GetAppleTokensAsync(code, GetRedirectUrl(project, verificationToken));
+        OAuth2CallbackToken? response = await GetAppleTokensAsync(code, GetRedirectUrl());
         if (response is null)
         {
             _monitoring.LogError("Error getting tokens apple oauth token for code.");

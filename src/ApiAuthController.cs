@@ -1,6 +1,8 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Jalvavik.Api.Auth.Identity.Abstract;
+using Jalvavik.Api.Auth.Identity.OAuth2;
+using Jalvavik.Api.Core.Controllers;
 using Jalvavik.Api.Core.Exceptions;
 using Jalvavik.Api.Core.Response;
 using Jalvavik.Core.Extensions;

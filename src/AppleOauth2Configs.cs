@@ -8,4 +8,5 @@ public sealed class AppleOauth2Configs
     public required string AppleClientId { get; set; }
     public required string AppleTeamId { get; set; }
     public required string ApplePrivateKey { get; set; }
+    public string AppleBaseUrl { get; set; } = "https://appleid.apple.com";
 }

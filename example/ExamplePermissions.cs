@@ -1,0 +1,5 @@
+using Jalvavik.Api.Auth.Identity.Abstract;
+
+namespace Example;
+
+public class ExamplePermissions : BaseApiPermissions;

@@ -1,0 +1,6 @@
+namespace Jalvavik.Api.Auth.Identity.Abstract;
+
+public enum AuthApiCredentialType
+{
+    OAuth2
+}

@@ -1,0 +1,3 @@
+namespace Jalvavik.Api.Auth.Identity.Abstract;
+
+public abstract class BaseApiPermissions;

@@ -1,0 +1,6 @@
+namespace Jalvavik.Api.Auth.Identity.Abstract;
+
+public interface IAuthContextMetaData
+{
+    string RequestOrigin { get; }
+}

@@ -1,0 +1,6 @@
+namespace Jalvavik.Api.Auth.Identity.Dto;
+
+public class ApiAccountRequest
+{
+    public required string Email { get; init; }
+}

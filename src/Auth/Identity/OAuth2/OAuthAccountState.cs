@@ -1,0 +1,11 @@
+namespace Jalvavik.Api.Auth.Identity.OAuth2;
+
+public enum OAuthAccountState
+{
+    Initial,
+    UnknownToken,
+    LinkCodeInvalid,
+    DeactivatedAccount,
+    InternalError,
+    Completed
+}

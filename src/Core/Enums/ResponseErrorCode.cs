@@ -1,0 +1,8 @@
+namespace Jalvavik.Api.Core.Enums;
+
+public enum ResponseErrorCode
+{
+    NONE,
+    NOT_FOUND,
+    ALREADY_EXISTS
+}

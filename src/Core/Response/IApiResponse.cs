@@ -1,0 +1,8 @@
+namespace Jalvavik.Api.Core.Response;
+
+public interface IApiResponse<T> : IApiResponseMessage
+{
+    bool IsApiSuccess { get; }
+
+    T Response { get; }
+}
