@@ -51,7 +51,7 @@ internal class ApiAppleOAuth2Service : IApiAppleOAuth2Service
     {
         AppleOauth2Configs configs = _configurator.GetAppleOAuth2Configs();
         string state = Uri.EscapeDataString(JsonSerializer.Serialize(new { project, verificationToken }));
-        return $"{configs.AppleBaseUrl}/auth/authorize?response_type=code&client_id={configs.AppleClientId}&redirect_uri={GetRedirectUrl()}&scope=name%20email&state={state}";
+        return $"{configs.AppleBaseUrl}/auth/authorize?response_type=code&client_id={configs.AppleClientId}&redirect_uri={GetRedirectUrl()}&scope=name%20email&response_mode=form_post&state={state}";
     }
 
     private string GenerateAppleClientSecret()

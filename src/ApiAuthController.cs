@@ -40,6 +40,7 @@ public class ApiAuthController : BaseTokenProtectedController<IAuthContextMetaDa
     /// </summary>
     /// <returns>Redirects to the given endpoint.</returns>
     [HttpGet("account/oauth2/apple/callback")]
+    [HttpPost("account/oauth2/apple/callback")]
     [ProducesResponseType(302)]
     [AllowAnonymous]
     public async Task<IActionResult> AppleCallback(
@@ -47,9 +48,16 @@ public class ApiAuthController : BaseTokenProtectedController<IAuthContextMetaDa
         string code
     )
     {
-        var stateJson = JsonDocument.Parse(Uri.UnescapeDataString(state)).RootElement;
-        string? project = stateJson.GetProperty("project").GetString();
-        string? verificationToken = stateJson.GetProperty("verificationToken").GetString();
+        string? project = null, verificationToken = null;
+        try
+        {
+            var stateJson = JsonDocument.Parse(Uri.UnescapeDataString(state)).RootElement;
+            project = stateJson.GetProperty("project").GetString();
+            verificationToken = stateJson.GetProperty("verificationToken").GetString();
+        }
+        catch (Exception ex) when (ex is ArgumentNullException or JsonException or KeyNotFoundException or InvalidOperationException)
+        {
+        }
 
         if (!project.IsValidStr() || !verificationToken.IsValidStr())
         {

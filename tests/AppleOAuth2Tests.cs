@@ -1,10 +1,14 @@
 using System.Net;
+using System.Security.Cryptography;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using Example;
 using Jalvavik.Api.Auth.Identity.OAuth2;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Jalvavik.Api.Auth.Identity.AppleOAuth2.Tests;
 
@@ -21,6 +25,9 @@ public class AppleOAuth2Tests : IAsyncLifetime
         _factory = new WebApplicationFactory<ExampleAuthConfigurator>()
             .WithWebHostBuilder(builder => builder.UseSetting("AppleOAuth2:AppleBaseUrl", _appleId.Urls.First()));
         _client = _factory.CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
+        using ECDsa clientKey = ECDsa.Create();
+        clientKey.ImportFromPem(_factory.Services.GetRequiredService<IConfiguration>()["AppleOAuth2:ApplePrivateKey"]);
+        _appleId.Configuration["ClientPublicKey"] = clientKey.ExportSubjectPublicKeyInfoPem();
     }
 
     public async Task DisposeAsync()
@@ -53,8 +60,10 @@ public class AppleOAuth2Tests : IAsyncLifetime
     private async Task<JsonElement> SignIn(string email)
     {
         var (token, redirectUrl) = await StartLogin();
-        HttpResponseMessage apple = await _browser.GetAsync($"{redirectUrl}&email={email}");
-        HttpResponseMessage callback = await _client.GetAsync(apple.Headers.Location!.PathAndQuery);
+        string applePage = await _browser.GetStringAsync($"{redirectUrl}&email={email}");
+        var form = Regex.Matches(applePage, "name=\"(\\w+)\" value=\"([^\"]*)\"")
+            .ToDictionary(field => field.Groups[1].Value, field => WebUtility.HtmlDecode(field.Groups[2].Value));
+        HttpResponseMessage callback = await _client.PostAsync("/account/oauth2/apple/callback", new FormUrlEncodedContent(form));
 
         Assert.Equal(HttpStatusCode.Redirect, callback.StatusCode);
         Assert.Equal($"http://127.0.0.1:3000/login?verificationToken={token}", callback.Headers.Location!.ToString());
