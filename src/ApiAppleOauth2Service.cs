@@ -104,8 +104,7 @@ internal class ApiAppleOAuth2Service : IApiAppleOAuth2Service
 
             if (response.IsSuccessStatusCode)
             {
-                OAuth2CallbackToken? callbackToken = JsonSerializer.Deserialize<OAuth2CallbackToken>(responseContentString);
-                return callbackToken;
+                return JsonSerializer.Deserialize<OAuth2CallbackToken>(responseContentString);
             }
             return null;
         }
