@@ -61,7 +61,7 @@ public class ApiAuthController : BaseTokenProtectedController<IAuthContextMetaDa
 
         if (!project.IsValidStr() || !verificationToken.IsValidStr())
         {
-            throw new ApiBadRequestException($"Invalid params when receiving apple callback");
+            throw new ApiBadRequestException("Invalid params when receiving apple callback");
         }
         var redirectUrl = await _apiAppleOAuth2Service.VerifyAndSetAccountAsync(project, verificationToken, code);
         return Redirect(redirectUrl);
