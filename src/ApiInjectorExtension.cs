@@ -20,10 +20,10 @@ public static class ApiInjectorExtension
     {
         services.AddTransient<ISupportAppleOauth2Configurator, TApiAuthConfigurator>();
         services.AddTransient<IApiAppleOAuth2Service, ApiAppleOAuth2Service>();
-        services.AddApiMemoryCacheSupport<string, OAuthAccountMemoryStorage>(existing =>
+        services.AddApiMemoryCacheSupport<string, OAuthAccountMemoryStorage>(options =>
         {
-            existing.CacheName = nameof(ApiAppleOAuth2Service);
-            existing.DataExpirationSeconds = 3600;
+            options.CacheName = nameof(ApiAppleOAuth2Service);
+            options.DataExpirationSeconds = 3600;
         });
         services.TryAddSingleton<IApiAccountService, ApiAccountService>();
         services.TryAddSingleton<IApiTokenService, ApiTokenService>();
