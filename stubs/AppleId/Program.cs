@@ -6,7 +6,6 @@ using System.IdentityModel.Tokens.Jwt;
 using System.Net;
 using System.Security.Claims;
 using System.Security.Cryptography;
-using Microsoft.IdentityModel.JsonWebTokens;
 using Microsoft.IdentityModel.Tokens;
 
 AppleIdStub.Build(args).Run();
@@ -51,7 +50,7 @@ public static class AppleIdStub
                 || !codes.TryRemove(form["code"].ToString(), out var issued)
                 || issued.ClientId != clientId
                 || issued.RedirectUri != form["redirect_uri"]
-                || !(await new JsonWebTokenHandler().ValidateTokenAsync(clientSecret, validation)).IsValid
+                || !(await tokenHandler.ValidateTokenAsync(clientSecret, validation)).IsValid
                 || tokenHandler.ReadJwtToken(clientSecret).Subject != clientId)
             {
                 return Results.BadRequest(new { error = "invalid_grant" });
